@@ -55,11 +55,12 @@ namespace MET_XAlign
                 {
                     object[] values = new object[16];
                     sqlite_datareader.GetValues(values);
+                    long compoundID = Convert.ToInt64(values[12]);
                     Compound compound;
-                    if (!compoundByID.TryGetValue(Convert.ToInt64(values[12]), out compound))
+                    if (!compoundByID.TryGetValue(compoundID, out compound))
                     {
                         compound = new Compound { Sample = s, Mass = Convert.ToDouble(values[13]), RT = Convert.ToDouble(values[14]), Intensity = Convert.ToDouble(values[15]) };
-                        compoundByID.Add(Convert.ToInt64(values[12]), compound);
+                        compoundByID.Add(compoundID, compound);
                         samples[s].Add(compound);
                     }
                     peaks.Add(values);
@@ -126,10 +127,12 @@ namespace MET_XAlign
                 List<Compound> group = new List<Compound> { seed };
                 for (int s = 0; s < samples.Length; s++)
                 {
+                    if (s == seed.Sample)
+                        continue;
                     Compound nearest = null;
                     foreach (Compound compound in samples[s])
                     {
-                        if (compound.Align_ID == 0 && s != seed.Sample && Math.Abs(compound.Mass - seed.Mass) <= massTol && Math.Abs(compound.RT - seed.RT) <= window
+                        if (compound.Align_ID == 0 && Math.Abs(compound.Mass - seed.Mass) <= massTol && Math.Abs(compound.RT - seed.RT) <= window
                             && (nearest == null || Math.Abs(compound.RT - seed.RT) < Math.Abs(nearest.RT - seed.RT)))
                             nearest = compound;
                     }
