@@ -67,6 +67,7 @@ namespace MET_XAlign
                     peakCompounds.Add(compound);
                 }
                 sqlite_datareader.Close();
+                sqlite_cmd.Dispose();
                 m_dbConnection.Close();
             }
 
@@ -101,6 +102,7 @@ namespace MET_XAlign
                 insert_cmd.ExecuteNonQuery();
             }
             transaction.Commit();
+            insert_cmd.Dispose();
             result_dbConnection.Close();
             return resultPath;
         }

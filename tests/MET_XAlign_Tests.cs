@@ -5,6 +5,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using MET_XAlign;
 using Xunit;
@@ -108,7 +109,9 @@ public class MET_XAlign_Tests
     {
         int rowCount;
         double firstAlignRT;
-        Dictionary<string, long> ids = Read_Align_IDs(Align_Three_Files(), out rowCount, out firstAlignRT);
+        string resultPath = Align_Three_Files();
+        Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => Link_Target(fd) == resultPath);
+        Dictionary<string, long> ids = Read_Align_IDs(resultPath, out rowCount, out firstAlignRT);
 
         Assert.Equal(12, rowCount);
         Assert.Equal(12, ids.Count);
@@ -164,7 +167,26 @@ public class MET_XAlign_Tests
             Field<RadioButton>(form, "radioButton_CompoundPlot").Checked = true;
             GraphPane selected = Field<ZedGraphControl>(form, "zedGraphControl_SlectedPeaks").GraphPane;
             Assert.Equal(2, selected.CurveList[0].Points.Count);
+
+            // An .aligndb without Align_Peaklist: the failed load and a click on a row still in
+            // the grid leave the file closed.
+            File.WriteAllText(Path.Combine(folder, "Bad.aligndb"), "");
+            Set_Field(form, "alignFileName", "Bad.aligndb");
+            Assert.ThrowsAny<Exception>(() => Call(form, "PopulateAlignGrid", folder, "Bad.aligndb"));
+            Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => Link_Target(fd).EndsWith(".aligndb"));
+            Assert.ThrowsAny<Exception>(() => Call(form, "DataGridView_CellMouseClick", grid, new DataGridViewCellMouseEventArgs(0, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0))));
+            Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => Link_Target(fd).EndsWith(".aligndb"));
         }
+    }
+
+    [DllImport("libc")]
+    private static extern int readlink(string path, byte[] buffer, int size);
+
+    private static string Link_Target(string path)
+    {
+        byte[] buffer = new byte[4096];
+        int length = readlink(path, buffer, buffer.Length);
+        return length < 0 ? "" : System.Text.Encoding.UTF8.GetString(buffer, 0, length);
     }
 
     private static List<PointPair> Points(CurveItem curve)
