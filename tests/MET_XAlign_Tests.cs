@@ -110,7 +110,7 @@ public class MET_XAlign_Tests
         int rowCount;
         double firstAlignRT;
         string resultPath = Align_Three_Files();
-        Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => Link_Target(fd) == resultPath);
+        Assert.DoesNotContain(resultPath, Open_Files());
         Dictionary<string, long> ids = Read_Align_IDs(resultPath, out rowCount, out firstAlignRT);
 
         Assert.Equal(12, rowCount);
@@ -173,20 +173,27 @@ public class MET_XAlign_Tests
             File.WriteAllText(Path.Combine(folder, "Bad.aligndb"), "");
             Set_Field(form, "alignFileName", "Bad.aligndb");
             Assert.ThrowsAny<Exception>(() => Call(form, "PopulateAlignGrid", folder, "Bad.aligndb"));
-            Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => Link_Target(fd).EndsWith(".aligndb"));
+            Assert.DoesNotContain(Open_Files(), path => path.EndsWith(".aligndb"));
             Assert.ThrowsAny<Exception>(() => Call(form, "DataGridView_CellMouseClick", grid, new DataGridViewCellMouseEventArgs(0, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0))));
-            Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), fd => Link_Target(fd).EndsWith(".aligndb"));
+            Assert.DoesNotContain(Open_Files(), path => path.EndsWith(".aligndb"));
         }
     }
 
     [DllImport("libc")]
     private static extern int readlink(string path, byte[] buffer, int size);
 
-    private static string Link_Target(string path)
+    // The paths of the files this process holds open.
+    private static List<string> Open_Files()
     {
+        List<string> paths = new List<string>();
         byte[] buffer = new byte[4096];
-        int length = readlink(path, buffer, buffer.Length);
-        return length < 0 ? "" : System.Text.Encoding.UTF8.GetString(buffer, 0, length);
+        foreach (string fd in Directory.GetFiles("/proc/self/fd"))
+        {
+            int length = readlink(fd, buffer, buffer.Length);
+            if (length > 0)
+                paths.Add(System.Text.Encoding.UTF8.GetString(buffer, 0, length));
+        }
+        return paths;
     }
 
     private static List<PointPair> Points(CurveItem curve)
