@@ -666,7 +666,6 @@ namespace MET_XAlign
                         // Every name, including the last, is followed by ';'.
                         textBox_Align_FilePath.Text += name + ";";
 
-                        FileInfo f1 = new FileInfo(name);
                         // The folder is cut at the last directory separator and has no trailing
                         // separator. PopulateAlignGrid rejoins it with Path.DirectorySeparatorChar.
                         int m = name.LastIndexOf(Path.DirectorySeparatorChar);
@@ -789,7 +788,6 @@ namespace MET_XAlign
             int k3 = 0;
             int r;
             int b;
-            int g;
             int red;
             int green;
             int blue;
@@ -799,7 +797,7 @@ namespace MET_XAlign
             // +0.15 lifts roots that fall just short of a whole number. For example, 26 gives 2.96
             // + 0.15 = 3.11, so n = 3 and interval = 85. The three loops then offer up to (n+1)^3
             // = 64 candidate colours.
-            int n = (int)Math.Floor(Math.Pow((double)Color_NUM, 1.0 / 3.0) + 0.15);
+            int n = (int)Math.Floor(Math.Pow(Color_NUM, 1.0 / 3.0) + 0.15);
             int interval = (int)Math.Floor(255.0 / n);
 
             for (k3 = 0, red = 0; k3 < (n + 1) && (k1<Color_NUM); k3++, red += interval)
