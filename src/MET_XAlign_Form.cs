@@ -785,8 +785,8 @@ namespace MET_XAlign
         private void Generate_Color_Vect(int Color_NUM, ref Color[] Color_Array)
         {
             int k1 = 0;
-            int k3 = 0;
-            int r;
+            int r = 0;
+            int g;
             int b;
             int red;
             int green;
@@ -800,11 +800,11 @@ namespace MET_XAlign
             int n = (int)Math.Floor(Math.Pow(Color_NUM, 1.0 / 3.0) + 0.15);
             int interval = (int)Math.Floor(255.0 / n);
 
-            for (k3 = 0, red = 0; k3 < (n + 1) && (k1<Color_NUM); k3++, red += interval)
+            for (r = 0, red = 0; r < (n + 1) && (k1<Color_NUM); r++, red += interval)
             {
                 for (b = 0, blue = 255; b < n + 1 && (k1 < Color_NUM); b++, blue -= interval)
                 {
-                    for (r = 0, green = 0; r < n + 1 && (k1 < Color_NUM); r++, green += interval)
+                    for (g = 0, green = 0; g < n + 1 && (k1 < Color_NUM); g++, green += interval)
                     {
                         rem1 = red - green;
                         rem2 = red - blue;
