@@ -828,14 +828,14 @@ namespace MET_XAlign
             SQLiteDataReader sqlite_datareader;
             SQLiteCommand sqlite_cmd;
             DataTable dataTable = new DataTable();
-            string temp;
+            string query;
 
             
                 String ConnectString = "Data Source=" + DataPath + Path.DirectorySeparatorChar + DataFile;
 
                 // Rows are ordered by Align_ID, so peaks that share an aligned feature sit next to
                 // each other in the grid.
-                temp = "SELECT EIC_ID,\tPeak_ID,\tApex_MZ,\tApex_Pos,\tApex_Retention_Time,\tApex_Intensity,\tPeak_Area,\tPeak_SNR,\tLeft_Boundary,\tRight_boundary,\tGroup_ID,\tAdduct_Annotation,\tCompound_ID,\tCompound_MolecularMass,\tCompound_Retention_Time,\tCompound_Intensity,\tSAMPLE_ID,\tSAMPLE_NAME,\tAlign_ID,\tAlign_RT FROM Align_Peaklist Order by Align_ID";
+                query = "SELECT EIC_ID,\tPeak_ID,\tApex_MZ,\tApex_Pos,\tApex_Retention_Time,\tApex_Intensity,\tPeak_Area,\tPeak_SNR,\tLeft_Boundary,\tRight_boundary,\tGroup_ID,\tAdduct_Annotation,\tCompound_ID,\tCompound_MolecularMass,\tCompound_Retention_Time,\tCompound_Intensity,\tSAMPLE_ID,\tSAMPLE_NAME,\tAlign_ID,\tAlign_RT FROM Align_Peaklist Order by Align_ID";
                 try
                 {
                     // The using blocks close the reader, command and connection also when the
@@ -845,7 +845,7 @@ namespace MET_XAlign
                         m_dbConnection.Open();
                         using (sqlite_cmd = new SQLiteCommand(m_dbConnection))
                         {
-                            sqlite_cmd.CommandText = temp;
+                            sqlite_cmd.CommandText = query;
                             using (sqlite_datareader = sqlite_cmd.ExecuteReader())
                             {
                                 // DataTable.Load copies all rows before the reader and connection are closed.
