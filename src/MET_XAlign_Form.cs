@@ -959,7 +959,6 @@ namespace MET_XAlign
                     sqlite_cmd.CommandText = "SELECT SAMPLE_ID, SAMPLE_NAME, Apex_MZ, Apex_Intensity FROM Align_Peaklist WHERE SAMPLE_ID = @SAMPLE_ID AND " + selectedFilter;
                     Plot_Sticks(sqlite_cmd, Selected_Pane, ref Selected_list, ref Selected_Curve);
                 }
-                m_dbConnection.Close();
             }
 
             string yTitle = radioButton_Normalized.Checked ? "Normalized Intensity" : "Intensity";
